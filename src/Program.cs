@@ -237,7 +237,7 @@ internal class Program
         }
     }
 
-    private static void RasterizeTri(
+    internal static void RasterizeTri(
         Vector2 a,
         Vector2 b,
         Vector2 c,
@@ -303,10 +303,10 @@ internal class Program
         float f1d13g = f1dx * cAg + f2dx * cBg + f0dx * cCg;
         float f1d13b = f1dx * cAb + f2dx * cBb + f0dx * cCb;
         float f1d13a = f1dx * cAa + f2dx * cBa + f0dx * cCa;
-        float f0f13r = f0 * cAr + f1 * cBr + f2 * cCr;
-        float f0f13g = f0 * cAg + f1 * cBg + f2 * cCg;
-        float f0f13b = f0 * cAb + f1 * cBb + f2 * cCb;
-        float f0f13a = f0 * cAa + f1 * cBa + f2 * cCa;
+        float f0f13r = f1 * cAr + f2 * cBr + f0 * cCr;
+        float f0f13g = f1 * cAg + f2 * cBg + f0 * cCg;
+        float f0f13b = f1 * cAb + f2 * cBb + f0 * cCb;
+        float f0f13a = f1 * cAa + f2 * cBa + f0 * cCa;
 
         // Loop x & iterate by each pixel, y jumping a full pixel width
         for (int y = top; y < bottom; y++)
