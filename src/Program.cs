@@ -248,12 +248,12 @@ internal class Program
     )
     {
         // The bounding box is clamped to the buffer so off-screen vertices cost no work. The loops
-        // below treat right and bottom as exclusive, which is why Width and Height are valid clamp
-        // limits.
+        // below treat right and bottom as exclusive, so they lie one past the last covered column
+        // and row, which is why Width and Height are valid clamp limits.
         int left = Math.Clamp((int)MathF.Floor(MathF.Min(a.X, MathF.Min(b.X, c.X))), 0, Width);
-        int right = Math.Clamp((int)MathF.Ceiling(MathF.Max(a.X, MathF.Max(b.X, c.X))), 0, Width);
+        int right = Math.Clamp((int)MathF.Floor(MathF.Max(a.X, MathF.Max(b.X, c.X)) + 1), 0, Width);
         int top = Math.Clamp((int)MathF.Floor(MathF.Min(a.Y, MathF.Min(b.Y, c.Y))), 0, Height);
-        int bottom = Math.Clamp((int)MathF.Ceiling(MathF.Max(a.Y, MathF.Max(b.Y, c.Y))), 0, Height);
+        int bottom = Math.Clamp((int)MathF.Floor(MathF.Max(a.Y, MathF.Max(b.Y, c.Y)) + 1), 0, Height);
         float f0dy = -(b.Y - a.Y);
         float f1dy = -(c.Y - b.Y);
         float f2dy = -(a.Y - c.Y);
