@@ -35,7 +35,7 @@ internal class Program
             dt += Timescale * dt;
             // The rasterizer only writes covered pixels, so the canvas is cleared every frame;
             // otherwise old pixels would remain.
-            System.Array.Fill(canvas, Color.Black);
+            Array.Fill(canvas, Color.Black);
 
             Raylib.BeginDrawing();
 
