@@ -328,10 +328,9 @@ internal class Program
                 // A pixel is covered only when all three edge values are at most zero. That holds
                 // for the vertex order used in Main; the opposite winding draws nothing. Pixels
                 // exactly on an edge count as covered.
-                bool overshooting =
-                    ((fy0 <= 0) && (fy1 <= 0) && (fy2 <= 0));
+                bool covered = fy0 <= 0 && fy1 <= 0 && fy2 <= 0;
 
-                if (overshooting)
+                if (covered)
                 {
                     // Averaged colour and alpha:
                     buffer[yR] = new Color(
