@@ -270,28 +270,23 @@ internal class Program
         float f2 = f2dy * left + f2dx * top + f2c;
         // The three dy terms sum to zero, and so do the three dx terms. So f0 + f1 + f2 is the
         // same at every pixel: twice the signed triangle area. For the triangle drawn in Main it
-        // is -1023 * 1023 = -1046529, so area holds the reciprocal, about -9.6e-7.
-        float area = 1f
-                     / (
-                         f0
-                         + f1
-                         + f2
-                     );
+        // is -1023 * 1023 = -1046529, so invArea holds the reciprocal, about -9.6e-7.
+        float invArea = 1f / (f0 + f1 + f2);
         // The colours are pre-scaled by the reciprocal area so the per-pixel blend needs only
         // additions. A colour pairs with the edge opposite its vertex: colorA with f1, colorB with
         // f2, colorC with f0. At vertex a, f1 equals the whole sum, so the weight is exactly 1.
-        float cAr = colorA.R * area;
-        float cAg = colorA.G * area;
-        float cAb = colorA.B * area;
-        float cAa = colorA.A * area;
-        float cBr = colorB.R * area;
-        float cBg = colorB.G * area;
-        float cBb = colorB.B * area;
-        float cBa = colorB.A * area;
-        float cCr = colorC.R * area;
-        float cCg = colorC.G * area;
-        float cCb = colorC.B * area;
-        float cCa = colorC.A * area;
+        float cAr = colorA.R * invArea;
+        float cAg = colorA.G * invArea;
+        float cAb = colorA.B * invArea;
+        float cAa = colorA.A * invArea;
+        float cBr = colorB.R * invArea;
+        float cBg = colorB.G * invArea;
+        float cBb = colorB.B * invArea;
+        float cBa = colorB.A * invArea;
+        float cCr = colorC.R * invArea;
+        float cCg = colorC.G * invArea;
+        float cCb = colorC.B * invArea;
+        float cCa = colorC.A * invArea;
         // Per-column step of each blended channel. It is the edge dy steps weighted the same way,
         // so it stays linear across the row.
         float f0d13r = f1dy * cAr + f2dy * cBr + f0dy * cCr;
