@@ -289,19 +289,19 @@ internal class Program
         float cCa = colorC.A * invArea;
         // Per-column step of each blended channel. It is the edge dy steps weighted the same way,
         // so it stays linear across the row.
-        float f0d13r = f1dy * cAr + f2dy * cBr + f0dy * cCr;
-        float f0d13g = f1dy * cAg + f2dy * cBg + f0dy * cCg;
-        float f0d13b = f1dy * cAb + f2dy * cBb + f0dy * cCb;
-        float f0d13a = f1dy * cAa + f2dy * cBa + f0dy * cCa;
+        float xStepR = f1dy * cAr + f2dy * cBr + f0dy * cCr;
+        float xStepG = f1dy * cAg + f2dy * cBg + f0dy * cCg;
+        float xStepB = f1dy * cAb + f2dy * cBb + f0dy * cCb;
+        float xStepA = f1dy * cAa + f2dy * cBa + f0dy * cCa;
         // Per-row step of each blended channel, built from the edge dx steps.
-        float f1d13r = f1dx * cAr + f2dx * cBr + f0dx * cCr;
-        float f1d13g = f1dx * cAg + f2dx * cBg + f0dx * cCg;
-        float f1d13b = f1dx * cAb + f2dx * cBb + f0dx * cCb;
-        float f1d13a = f1dx * cAa + f2dx * cBa + f0dx * cCa;
-        float f0f13r = f1 * cAr + f2 * cBr + f0 * cCr;
-        float f0f13g = f1 * cAg + f2 * cBg + f0 * cCg;
-        float f0f13b = f1 * cAb + f2 * cBb + f0 * cCb;
-        float f0f13a = f1 * cAa + f2 * cBa + f0 * cCa;
+        float yStepR = f1dx * cAr + f2dx * cBr + f0dx * cCr;
+        float yStepG = f1dx * cAg + f2dx * cBg + f0dx * cCg;
+        float yStepB = f1dx * cAb + f2dx * cBb + f0dx * cCb;
+        float yStepA = f1dx * cAa + f2dx * cBa + f0dx * cCa;
+        float rowR = f1 * cAr + f2 * cBr + f0 * cCr;
+        float rowG = f1 * cAg + f2 * cBg + f0 * cCg;
+        float rowB = f1 * cAb + f2 * cBb + f0 * cCb;
+        float rowA = f1 * cAa + f2 * cBa + f0 * cCa;
 
         // Loop x & iterate by each pixel, y jumping a full pixel width
         for (int y = top; y < bottom; y++)
@@ -313,10 +313,10 @@ internal class Program
             float fy0 = f0;
             float fy1 = f1;
             float fy2 = f2;
-            float fy0r = f0f13r;
-            float fy0g = f0f13g;
-            float fy0b = f0f13b;
-            float fy0a = f0f13a;
+            float pixelR = rowR;
+            float pixelG = rowG;
+            float pixelB = rowB;
+            float pixelA = rowA;
 
             for (int x = left; x < right; x++)
             {
@@ -329,10 +329,10 @@ internal class Program
                 {
                     // Averaged colour and alpha:
                     buffer[yR] = new Color(
-                        (byte)Math.Clamp(fy0r, 0, 255),
-                        (byte)Math.Clamp(fy0g, 0, 255),
-                        (byte)Math.Clamp(fy0b, 0, 255),
-                        (byte)Math.Clamp(fy0a, 0, 255)
+                        (byte)Math.Clamp(pixelR, 0, 255),
+                        (byte)Math.Clamp(pixelG, 0, 255),
+                        (byte)Math.Clamp(pixelB, 0, 255),
+                        (byte)Math.Clamp(pixelA, 0, 255)
                     );
                 }
 
@@ -341,20 +341,20 @@ internal class Program
                 fy0 = fy0 + f0dy;
                 fy1 = fy1 + f1dy;
                 fy2 = fy2 + f2dy;
-                fy0r += f0d13r;
-                fy0g += f0d13g;
-                fy0b += f0d13b;
-                fy0a += f0d13a;
+                pixelR += xStepR;
+                pixelG += xStepG;
+                pixelB += xStepB;
+                pixelA += xStepA;
             }
 
             // Increment by a single edge
             f0 = f0 + f0dx;
             f1 = f1 + f1dx;
             f2 = f2 + f2dx;
-            f0f13r += f1d13r;
-            f0f13g += f1d13g;
-            f0f13b += f1d13b;
-            f0f13a += f1d13a;
+            rowR += yStepR;
+            rowG += yStepG;
+            rowB += yStepB;
+            rowA += yStepA;
         }
     }
 
