@@ -306,7 +306,7 @@ internal class Program
         // Loop x & iterate by each pixel, y jumping a full pixel width
         for (int y = top; y < bottom; y++)
         {
-            int yR = y * Width + left;
+            int index = y * Width + left;
 
             // Each row restarts from the left-column values and advances incrementally. The outer
             // values only ever move down one row.
@@ -328,7 +328,7 @@ internal class Program
                 if (covered)
                 {
                     // Averaged colour and alpha:
-                    buffer[yR] = new Color(
+                    buffer[index] = new Color(
                         (byte)Math.Clamp(pixelR, 0, 255),
                         (byte)Math.Clamp(pixelG, 0, 255),
                         (byte)Math.Clamp(pixelB, 0, 255),
@@ -336,7 +336,7 @@ internal class Program
                     );
                 }
 
-                yR += 1; // Incremnet by a single x to move a horrizontal line
+                index += 1; // Incremnet by a single x to move a horrizontal line
 
                 fy0 = fy0 + f0dy;
                 fy1 = fy1 + f1dy;
